@@ -972,6 +972,7 @@ namespace プチダンプ
         /// <summary>
         /// Tests whether the pattern starts at byte p of row ad; returns 0 on a match and -1
         /// otherwise. A pattern of up to 10 bytes can run on into the next row, but never past it.
+        /// A byte at or past its row's Count is not in the file and never matches.
         /// </summary>
         private int Compare(int ad, int p, byte[] soc, int count)
         {
@@ -993,7 +994,7 @@ namespace プチダンプ
                     // two from the next.
                     if (p + i < 16)
                     {
-                        if (DataRecode[ad].hex1[p + i] != soc[i])
+                        if (p + i >= DataRecode[ad].Count || DataRecode[ad].hex1[p + i] != soc[i])
                         {
                             return -1; //同じでない ポインタはインクリメント(次のデータ)
                         }
@@ -1005,7 +1006,7 @@ namespace プチダンプ
                             return -1; // ポインタが末尾に到達
                         }
 
-                        if (DataRecode[ad + 1].hex1[p + i - 16] != soc[i])
+                        if (p + i - 16 >= DataRecode[ad + 1].Count || DataRecode[ad + 1].hex1[p + i - 16] != soc[i])
                         {
                             return -1; //同じでない ポインタはインクリメント(次のデータ)
                         }
