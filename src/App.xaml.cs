@@ -23,6 +23,7 @@ namespace プチダンプ {
       if (flg != 0) {
         e.Handled = true;
         Shutdown();
+        return;
       }
       flg = 1;
       try {
@@ -36,7 +37,8 @@ namespace プチダンプ {
     }
     private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e) {
       if (flg != 0) {
-        Shutdown();
+        Dispatcher.Invoke(() => Shutdown());
+        return;
       }
       flg = 1;
       try {
@@ -44,7 +46,8 @@ namespace プチダンプ {
         Exception i = (Exception)e.ExceptionObject;
         MessageBox.Show("回復不可能なエラーが発生しました。\n" + i.Message, "ドメインで処理されない例外", MessageBoxButton.OK, MessageBoxImage.Stop);
       } finally {
-        Shutdown();
+        // This handler can run on a worker thread, and Shutdown must run on the UI thread.
+        Dispatcher.Invoke(() => Shutdown());
       }
     }
   }

@@ -288,6 +288,7 @@ namespace プチダンプ
             try
             {
                 WINDOWPLACEMENT wp = new WINDOWPLACEMENT();
+                wp.length = Marshal.SizeOf(typeof(WINDOWPLACEMENT));
                 MainWindow.GetWindowPlacement(new WindowInteropHelper(mainWnd).Handle, out wp);
                 str = wp.showCmd.ToString() + "," +
                     wp.minPosition.X.ToString() + "," +
@@ -494,7 +495,7 @@ namespace プチダンプ
                             // Progress is reported in tenths of a percent, 0 to 1000; the handler
                             // divides by 10 for the bar and shows one decimal, so 537 becomes
                             // 53.7%.
-                            worker1.ReportProgress((int)(i * 1000.0 / fsize)); // 0.1%単位
+                            worker1.ReportProgress((int)(i * 16 * 1000.0 / fsize)); // 0.1%単位
                         }
                     }
                 }
@@ -761,6 +762,10 @@ namespace プチダンプ
             {
                 Custom.MessageBoxEx.Show(ex.Message, "変換失敗", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
+            finally
+            {
+                this.CodePageBusy = 0;
+            }
             dataGrid.Items.Refresh();
             this.Cursor = null;
         }
@@ -887,7 +892,7 @@ namespace プチダンプ
             else
             {
                 // 現在のポインタのひとつ前から開始
-                if (SearchPos <= 0) // 最終位置から
+                if (SearchPos < 0) // 最終位置から
                 {
                     i = this.DataRecode.Count - 1;
                     j = this.DataRecode[i].Count - 1;
@@ -1196,6 +1201,7 @@ namespace プチダンプ
             }
             // The double-clicked byte becomes the search position, so the next search starts from
             // it.
+            SearchReset();
             SearchPos = CurrentRecde.adress + SelectHexPos;
 
             POINT ptMouse;

@@ -267,8 +267,10 @@ namespace プチダンプ
         {
 			if ( texbox[texboxNo].SelectionStart == 0 ) {
 				// 最初のカーソル位置なら前へ
-				if ( texboxNo > 0 ) texboxNo--;
-				texbox[texboxNo].SelectionStart = texbox[texboxNo].Text.Length;
+				if ( texboxNo > 0 ) {
+					texboxNo--;
+					texbox[texboxNo].SelectionStart = texbox[texboxNo].Text.Length;
+				}
 
             }else if ( texbox[texboxNo].SelectionStart > 0 ) {
 				texbox[texboxNo].SelectionStart--;
