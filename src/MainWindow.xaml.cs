@@ -464,7 +464,7 @@ namespace プチダンプ
                     // Mode 3 reads only up to the maximum in total, so the bytes still to read are
                     // the maximum minus what is already held; with a maximum of 1048576 and 65536
                     // bytes held, 983040 more bytes are read.
-                    fileSize = (int)i最大値 - kk;
+                    fileSize = i最大値 - kk;
                 }
                 else
                 {
@@ -650,13 +650,13 @@ namespace プチダンプ
                     if (readType == 0 || readType == 2)
                     {
                         progressBar1.Value = 0;
-                        textBlock99.Text = ConvHex((int)fileLength) + " バイト";
+                        textBlock99.Text = ConvHex(fileLength) + " バイト";
                         column.Width = new GridLength(0, GridUnitType.Pixel);
                     }
                     else if (readType == 3) // 追加読込
                     {
                         progressBar1.Value = 0;
-                        textBlock99.Text = ConvHex((int)i最大値) + " / " + ConvHex(fileLength) + " バイト";
+                        textBlock99.Text = ConvHex(i最大値) + " / " + ConvHex(fileLength) + " バイト";
                         column.Width = new GridLength(0, GridUnitType.Pixel);
                     }
                 }

@@ -308,7 +308,7 @@ namespace プチダンプ
 		private void SetKey(char key)
 		{
 			string ss = texbox[texboxNo].Text;
-			string sx = (key.ToString() ?? "");
+			string sx = key.ToString();
 
 			if (ss.Length < 1) {
 				// 空テキストボックス
@@ -371,7 +371,6 @@ namespace プチダンプ
 			// Only the first 10 slots are filled, from the leading valid boxes. ni counts them and
 			// an empty first box gives 0.
 			byte[] db = new byte[20];
-			string moji="";
 
 			int ni = 0;
 			for (int i = 0; i < 10; i++) {
@@ -384,8 +383,7 @@ namespace プチダンプ
 				ni++;
 			}
 
-			moji = mainWindow.Encode(mainWindow.CurrentCodePage, db, ni);
-			textBlock.Text = moji;
+			textBlock.Text = mainWindow.Encode(mainWindow.CurrentCodePage, db, ni);
 
 		}
 		private void TextBox_TextChanged(object sender, TextChangedEventArgs e)

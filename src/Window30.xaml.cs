@@ -57,15 +57,13 @@ namespace プチダンプ {
       if (messageBoxResult == MessageBoxResult.Yes) {
         // 消します
         int a, b;
-        byte[] wbyte = new byte[1];
         for (int i = 0; i < 修正List.Count; i++) {
           UpdateLog log = 修正List[i];
           a = (log.adr / 16);
           b = (log.adr % 16);
           // Discarding puts the display back to the original byte; the file itself is never
           // touched here.
-          wbyte[0] = log.soc;    // 戻す
-          mainWnd.DataRecode[a].ResetHex1(b, wbyte[0]);
+          mainWnd.DataRecode[a].ResetHex1(b, log.soc);    // 戻す
         }
         修正List.Clear();
         listView.ItemsSource = 修正List;
@@ -89,11 +87,9 @@ namespace プチダンプ {
       if (messageBoxResult == MessageBoxResult.Yes) {
         // 削除
         int a, b;
-        byte[] wbyte = new byte[1];
         a = (log.adr / 16);
         b = (log.adr % 16);
-        wbyte[0] = log.soc;    // 戻す
-        mainWnd.DataRecode[a].ResetHex1(b, wbyte[0]);
+        mainWnd.DataRecode[a].ResetHex1(b, log.soc);    // 戻す
 
         // The original byte is restored before the entry is removed, because the entry is where it
         // comes from.
