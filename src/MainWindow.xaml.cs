@@ -1560,13 +1560,11 @@ namespace プチダンプ
                 return;
             }
             if (e.Key == Key.Add || e.Key == Key.OemComma || e.Key == Key.OemMinus
-                || e.Key == Key.OemMinus || e.Key == Key.OemPeriod || e.Key == Key.OemPlus
+                || e.Key == Key.OemPeriod || e.Key == Key.OemPlus
                 || e.Key == Key.Oem2 || e.Key == Key.Oem7 || e.Key == Key.Oem1
-                || e.Key == Key.Oem2 || e.Key == Key.Oem102 || e.Key == Key.Oem5
-                || e.Key == Key.Oem7 || e.Key == Key.Oem3 || e.Key == Key.Oem6
-                || e.Key == Key.Oem4 || e.Key == Key.Oem6 || e.Key == Key.Oem6
-                || e.Key == Key.Oem6 || e.Key == Key.Oem6 || e.Key == Key.Oem6
-                || e.Key == Key.Oem6 || e.Key == Key.Add || e.Key == Key.Subtract
+                || e.Key == Key.Oem102 || e.Key == Key.Oem5
+                || e.Key == Key.Oem3 || e.Key == Key.Oem6
+                || e.Key == Key.Oem4 || e.Key == Key.Subtract
                 || e.Key == Key.Multiply || e.Key == Key.Divide
                 )
             {
