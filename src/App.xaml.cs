@@ -43,8 +43,8 @@ namespace プチダンプ {
       flg = 1;
       try {
         // ExceptionObject is cast to Exception so its Message can be shown.
-        Exception i = (Exception)e.ExceptionObject;
-        MessageBox.Show("回復不可能なエラーが発生しました。\n" + i.Message, "ドメインで処理されない例外", MessageBoxButton.OK, MessageBoxImage.Stop);
+        Exception ex = (Exception)e.ExceptionObject;
+        MessageBox.Show("回復不可能なエラーが発生しました。\n" + ex.Message, "ドメインで処理されない例外", MessageBoxButton.OK, MessageBoxImage.Stop);
       } finally {
         // This handler can run on a worker thread, and Shutdown must run on the UI thread.
         Dispatcher.Invoke(() => Shutdown());

@@ -43,7 +43,7 @@ namespace プチダンプ
         public ObservableCollection<ColumnRecode> DataRecode2; // 続きを読み込む際にダンプデータを保存しておくための一時的なバッファ
         private List<Encdata> コードList;
         public List<UpdateLog> 修正List;
-        private ColumnRecode CurrentRecde;
+        private ColumnRecode CurrentRecode;
         public int CodePageBusy;
         private int readType; // ファイルリードの種類 0:全体 1:先頭を初期値まで　2:2回目以降 3:2回目最大値まで
 
@@ -109,7 +109,7 @@ namespace プチダンプ
             string dir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\"; // 実行ファイルのあるフォルダ
             string fn = dir + "CodePageList.txt";
 
-            int iii = 0;
+            int savedCodePage = 0;
             if (File.Exists(fn) == false)
             {
                 Custom.MessageBoxEx.Show(this, "カレントディレクトリにCodePageList.txtが見つかりません。", "コードページロード", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -118,7 +118,7 @@ namespace プチダンプ
             {
                 try
                 {
-                    int num2 = 0;
+                    int index = 0;
                     using (StreamReader r = new StreamReader(fn, System.Text.Encoding.GetEncoding("UTF-8")))
                     {
                         string line = "";
@@ -127,7 +127,7 @@ namespace プチダンプ
                             // Each entry takes its index in the list as its number.
                             Encdata enc = new Encdata(line.Split(','))
                             {
-                                no = num2++
+                                no = index++
                             };
                             コードList.Add(enc);
                         }
@@ -155,14 +155,14 @@ namespace プチダンプ
 
                 // The code page saved at the last exit is selected if it is still in the list;
                 // otherwise the first entry is used.
-                iii = Properties.Settings.Default.CodePage; //前回起動時のコードページ
+                savedCodePage = Properties.Settings.Default.CodePage; //前回起動時のコードページ
 
                 foreach (var enc in コードList)
                 {
-                    if (enc.CodePage == iii)
+                    if (enc.CodePage == savedCodePage)
                     {
                         comboBox.SelectedItem = enc;
-                        CurrentCodePage = iii;
+                        CurrentCodePage = savedCodePage;
                         // Returning here skips the fallback to the first entry below.
                         return;
                     }
@@ -502,12 +502,12 @@ namespace プチダンプ
 
                 int fsize2 = fileSize;
                 int p = 0;
-                int adrToggle = 0;
+                int adr = 0;
                 if (readMode == 2 || readMode == 3)
                 {
                     // The address counter continues from the first unread byte so new rows carry
                     // file addresses and not addresses from zero.
-                    adrToggle = DataRecode.Count() * 16; // アドレス再計算
+                    adr = DataRecode.Count() * 16; // アドレス再計算
                 }
                 while (fsize2 > 0)
                 {
@@ -520,7 +520,7 @@ namespace プチダンプ
                         // Count is the number of bytes actually read, which is below 16 only for
                         // the last row or when the stream ends early.
                         p = fs.Read(arr, 0, Math.Min(16, fsize2));
-                        ColumnRecode columnRecode = new ColumnRecode(adrToggle, arr, Encode(CurrentCodePage, arr, p))
+                        ColumnRecode columnRecode = new ColumnRecode(adr, arr, Encode(CurrentCodePage, arr, p))
                         {
                             Count = p
                         };
@@ -534,14 +534,14 @@ namespace プチダンプ
                         {
                             DataRecode2.Add(columnRecode);
                         }
-                        adrToggle += p;
+                        adr += p;
                         fsize2 -= p;
 
                         // Progress is reported once every 16384 bytes, which is every 1024 full
                         // rows.
-                        if (adrToggle % 16384 == 0)
+                        if (adr % 16384 == 0)
                         {
-                            worker1.ReportProgress((int)(adrToggle * 1000.0 / fsize)); // 0.1%単位
+                            worker1.ReportProgress((int)(adr * 1000.0 / fsize)); // 0.1%単位
                         }
 
                         // Cancellation is checked after each row, so the rows read so far stay in
@@ -555,7 +555,7 @@ namespace プチダンプ
                     }
                     catch (OutOfMemoryException)
                     {
-                        Custom.MessageBoxEx.Show(ConvHex(adrToggle) + "バイトまで読めましたが　\nメモリが不足でこれ以上読み込めません\n\n最大読込数を調整してください。", "ファイル読込失敗 01", MessageBoxButton.OK, MessageBoxImage.Error);
+                        Custom.MessageBoxEx.Show(ConvHex(adr) + "バイトまで読めましたが　\nメモリが不足でこれ以上読み込めません\n\n最大読込数を調整してください。", "ファイル読込失敗 01", MessageBoxButton.OK, MessageBoxImage.Error);
                         e.Result = 9;
                         break;
                     }
@@ -842,10 +842,10 @@ namespace プチダンプ
         private async void Button21_Click(object sender, RoutedEventArgs e)
         {
             // Both search buttons share this handler; the sender tells the direction.
-            int fhowardBackword = 0; // 検索方向
+            int forwardBackward = 0; // 検索方向
             if (sender == button22)
             {
-                fhowardBackword = 1;
+                forwardBackward = 1;
             }
 
             // 処理 ここから
@@ -868,7 +868,7 @@ namespace プチダンプ
 
             SearchReset();
 
-            byte[] arr = GetSeearchText();
+            byte[] arr = GetSearchText();
             if (arr == null)
             {
                 return;
@@ -877,7 +877,7 @@ namespace プチダンプ
 
             int i = 0;
             int j = 0;
-            if (fhowardBackword == 0) // 次を検索
+            if (forwardBackward == 0) // 次を検索
             {
                 // Searching forward moves one byte past the last hit so the same hit is not found
                 // again; the position splits into row and column, for example 37 gives row 2,
@@ -909,7 +909,7 @@ namespace プチダンプ
             int find = 0;
             await System.Threading.Tasks.Task.Run(() =>
             {
-                if (fhowardBackword == 0) // 次を検索
+                if (forwardBackward == 0) // 次を検索
                 {
                     while (i < DataRecode.Count)
                     {
@@ -963,7 +963,7 @@ namespace プチダンプ
             }
             else
             {
-                if (fhowardBackword == 0) // 次を検索
+                if (forwardBackward == 0) // 次を検索
                 {
                     Custom.MessageBoxEx.Show(this, "最後尾まで検索しましたが \nデータが見つかりませんでした", "検索", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
@@ -1029,7 +1029,7 @@ namespace プチダンプ
             }
         }
 
-        private byte[] GetSeearchText()
+        private byte[] GetSearchText()
         {
             byte[] arr;
             string w = textBox.Text;
@@ -1185,7 +1185,7 @@ namespace プチダンプ
             //マルチディスプレイの名時にウインドサイズからディスプレイを取得
             System.Drawing.Rectangle r = System.Windows.Forms.Screen.GetBounds(new System.Drawing.Rectangle((int)Left, (int)Top, (int)Width, (int)Height));
 
-            if (CurrentRecde == null)
+            if (CurrentRecode == null)
             {
                 return;
             }
@@ -1195,14 +1195,14 @@ namespace プチダンプ
             }
             int p = SelectHexPos; // 高速化&待避
             // A short last row has no byte at this column.
-            if (CurrentRecde.Count <= SelectHexPos)
+            if (CurrentRecode.Count <= SelectHexPos)
             {
                 return;
             }
             // The double-clicked byte becomes the search position, so the next search starts from
             // it.
             SearchReset();
-            SearchPos = CurrentRecde.adress + SelectHexPos;
+            SearchPos = CurrentRecode.adress + SelectHexPos;
 
             POINT ptMouse;
             if (!GetCursorPos(out ptMouse))
@@ -1222,7 +1222,7 @@ namespace プチダンプ
                 w35.Left = r.Right - w35.Width;
             }
             w35.Owner = Window.GetWindow(this);
-            w35.adrs = CurrentRecde.adress + p;
+            w35.adrs = CurrentRecode.adress + p;
             w35.ShowDialog();
             // The apply button shows only while edits are pending, and flashes when edits exist
             // after the popup closes.
@@ -1249,7 +1249,7 @@ namespace プチダンプ
                 return;
             }
 
-            if (CurrentRecde == null)
+            if (CurrentRecode == null)
             {
                 return;
             }
@@ -1258,7 +1258,7 @@ namespace プチダンプ
                 return;
             }
             SearchReset();
-            SearchPos = CurrentRecde.adress + SelectHexPos;
+            SearchPos = CurrentRecode.adress + SelectHexPos;
         }
 
         //########### ヘックスデータ 背景色関連 ここから ##################################################
@@ -1348,7 +1348,7 @@ namespace プチダンプ
                 {
                     ColumnRecode columnRecode = (ColumnRecode)row.Item;
                     // The row is already marked, so nothing is redrawn.
-                    if (CurrentRecde == columnRecode)
+                    if (CurrentRecode == columnRecode)
                     {
                         return;
                     }
@@ -1364,7 +1364,7 @@ namespace プチダンプ
                     string s = Encode(CurrentCodePage, columnRecode.hex1, coloum + 1);
                     columnRecode.SetMojiPos(s.Length - 1);
 
-                    CurrentRecde = columnRecode;
+                    CurrentRecode = columnRecode;
                     HexHeaderPtr[coloum].Background = Brushes.SkyBlue;
                     SelectHexPos = coloum;
                 }
@@ -1373,14 +1373,14 @@ namespace プチダンプ
 
         private void MyMouseLeave(object sender, MouseEventArgs e)
         {
-            if (CurrentRecde != null)
+            if (CurrentRecode != null)
             {
                 // The column is saved first because it is reset below.
                 int xx = SelectHexPos; // 待避
 
-                CurrentRecde.adrBG = "LightCyan";
-                CurrentRecde.SetMojiPos(-1);
-                CurrentRecde = null;
+                CurrentRecode.adrBG = "LightCyan";
+                CurrentRecode.SetMojiPos(-1);
+                CurrentRecode = null;
                 if (xx >= 0 && xx <= 15)
                 {
                     HexHeaderPtr[xx].Background = Brushes.Transparent;
